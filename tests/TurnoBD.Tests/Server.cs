@@ -1,0 +1,45 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using Xunit;
+
+namespace TurnoBD.Tests
+{
+    // Hosts the stand-in's service in-process on a free loopback port, and a TurnoAppServer set up as a client does.
+    public sealed class Server : IDisposable
+    {
+        public readonly int Port;
+        public ServiceHost Host;
+
+        public Server()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            Host = Stubs.KNmTurnoWCF.Host(Port);
+        }
+
+        public TurnoAppServer Client()
+        {
+            var client = new TurnoAppServer();
+            client.Set_Appserver("localhost:" + Port, "KNmTurnoWCF");
+            return client;
+        }
+
+        public TurnoAppServer LoggedIn(object[] login = null)
+        {
+            var client = Client();
+            object dataOut;
+            string error;
+            Assert.Equal(0, client.ProgramLogin(login ?? new object[] { "ana", "secreto" }, out dataOut, out error));
+            return client;
+        }
+
+        public void Dispose()
+        {
+            Host.Abort();
+        }
+    }
+}
