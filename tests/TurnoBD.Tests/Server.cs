@@ -37,6 +37,12 @@ namespace TurnoBD.Tests
             return client;
         }
 
+        public void Restart()
+        {
+            Host.Close();
+            Host = Stubs.KNmTurnoWCF.Host(Port);
+        }
+
         public void Dispose()
         {
             Host.Abort();
