@@ -20,7 +20,7 @@ namespace Stubs
         public static ServiceHost Host(int port)
         {
             var host = new ServiceHost(typeof(KNmTurnoWCF));
-            host.AddServiceEndpoint(typeof(IKNmTurnoWCF), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IKNmTurnoWCF), new NetTcpBinding(),
                 "net.tcp://localhost:" + port + "/KNmTurnoWCF");
             host.Open();
             return host;
