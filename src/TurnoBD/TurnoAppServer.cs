@@ -43,15 +43,10 @@ namespace TurnoBD
                     return DBNull.Value;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException xe)
             {
                 InicializaServer();
-                
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                
-                if (result == null)
-                    return DBNull.Value;
-                return result;
+                throw new COMException(xe.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -481,14 +476,10 @@ namespace TurnoBD
                 pDataOUT = param3;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException xe)
             {
                 InicializaServer();
-                object[] param4 = (object[]) pDataIN;
-                object[] param5;
-                int result = com.EjecutarSQL(param4, out param5, out pStError);
-                pDataOUT = param5;
-                return result;
+                throw new COMException(xe.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
