@@ -275,13 +275,13 @@ namespace TurnoBD
             {
                 p_data_out = 0;
                 p_txtError = ce.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException xe)
             {
                 p_data_out = 0;
                 p_txtError = xe.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

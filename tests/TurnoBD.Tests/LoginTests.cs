@@ -17,6 +17,10 @@ namespace TurnoBD.Tests
 
                 Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "" }, out dataOut, out error));
                 Assert.Contains("vacios", error);
+
+                server.Host.Abort();
+                Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
+                Assert.NotEmpty(error);
             }
         }
     }
