@@ -17,9 +17,9 @@ namespace Stubs
 
         private bool loggedIn;
 
-        public static ServiceHost Host(int port)
+        public static ServiceHost Host(int port, Type service = null)
         {
-            var host = new ServiceHost(typeof(KNmTurnoWCF));
+            var host = new ServiceHost(service ?? typeof(KNmTurnoWCF));
             host.AddServiceEndpoint(typeof(IKNmTurnoWCF), new NetTcpBinding(),
                 "net.tcp://localhost:" + port + "/KNmTurnoWCF");
             host.Open();

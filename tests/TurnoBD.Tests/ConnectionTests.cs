@@ -77,23 +77,16 @@ namespace TurnoBD.Tests
         [Fact]
         public void AnUpdateThatTimesOutIsNotSentAgain()
         {
-            using (var server = new Server())
+            using (var server = new Server(typeof(SlowService)))
+            using (var client = server.LoggedIn())
             {
-                server.Host.Abort();
-                server.Host = new ServiceHost(typeof(SlowService));
-                server.Host.AddServiceEndpoint(typeof(IKNmTurnoWCF), new NetTcpBinding(),
-                    "net.tcp://localhost:" + server.Port + "/KNmTurnoWCF");
-                server.Host.Open();
-                using (var client = server.LoggedIn())
-                {
-                    var com = typeof(TurnoAppServer).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
-                    int errorCount;
-                    object ownerData = null;
-                    ((IContextChannel) com.GetValue(client)).OperationTimeout = TimeSpan.FromSeconds(1);
-                    Assert.Contains("TimeoutException", Assert.Throws<COMException>(() =>
-                        client.AS_ApplyUpdates("Lento", Encoding.UTF8.GetBytes("p"), -1, out errorCount, ref ownerData)).Message);
-                    Assert.Equal(1, SlowService.Calls);
-                }
+                var com = typeof(TurnoAppServer).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+                int errorCount;
+                object ownerData = null;
+                ((IContextChannel) com.GetValue(client)).OperationTimeout = TimeSpan.FromSeconds(1);
+                Assert.Contains("TimeoutException", Assert.Throws<COMException>(() =>
+                    client.AS_ApplyUpdates("Lento", Encoding.UTF8.GetBytes("p"), -1, out errorCount, ref ownerData)).Message);
+                Assert.Equal(1, SlowService.Calls);
             }
         }
 

@@ -11,14 +11,20 @@ namespace TurnoBD.Tests
     {
         public readonly int Port;
         public ServiceHost Host;
+        private readonly Type service;
 
-        public Server()
+        public Server() : this(null)
         {
+        }
+
+        internal Server(Type service)
+        {
+            this.service = service;
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint) listener.LocalEndpoint).Port;
             listener.Stop();
-            Host = Stubs.KNmTurnoWCF.Host(Port);
+            Host = Stubs.KNmTurnoWCF.Host(Port, service);
         }
 
         public TurnoAppServer Client()
@@ -40,7 +46,7 @@ namespace TurnoBD.Tests
         public void Restart()
         {
             Host.Close();
-            Host = Stubs.KNmTurnoWCF.Host(Port);
+            Host = Stubs.KNmTurnoWCF.Host(Port, service);
         }
 
         public void Dispose()
