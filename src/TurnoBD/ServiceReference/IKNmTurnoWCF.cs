@@ -5,7 +5,7 @@ namespace TurnoBD.ServiceReference {
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://kactus", ConfigurationName="ServiceReference.IKNmTurnoWCF", SessionMode=System.ServiceModel.SessionMode.Required)]
     public interface IKNmTurnoWCF {
         
-        // Inicio IAppServer Memebers
+        // Inicio IAppServer Members
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmTurnoWCF/AS_ApplyUpdates", ReplyAction="http://kactus/IKNmTurnoWCF/AS_ApplyUpdatesResponse")]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
@@ -33,7 +33,7 @@ namespace TurnoBD.ServiceReference {
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmTurnoWCF/AS_Execute", ReplyAction="http://kactus/IKNmTurnoWCF/AS_ExecuteResponse")]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
-        // Fin IAppServer Memebers
+        // Fin IAppServer Members
 
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmTurnoWCF/ProgramLogin", ReplyAction="http://kactus/IKNmTurnoWCF/ProgramLoginResponse")]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
