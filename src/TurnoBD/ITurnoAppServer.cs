@@ -6,7 +6,7 @@ namespace TurnoBD
     [ComVisible(true), Guid("271A428A-3A8D-44F8-99DC-B6FCA38AF325")]
     public interface ITurnoAppServer
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

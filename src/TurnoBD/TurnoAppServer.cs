@@ -13,8 +13,8 @@ namespace TurnoBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
 
         private readonly string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -239,7 +239,7 @@ namespace TurnoBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
 
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -248,11 +248,11 @@ namespace TurnoBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<IKNmTurnoWCF>(valueA, valueB).Channel;
+            g_server = server;
+            g_service = service;
+            com = new KactusDiscovery.ServiceWrapper<IKNmTurnoWCF>(server, service).Channel;
         }
 
 

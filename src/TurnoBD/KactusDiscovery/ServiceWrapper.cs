@@ -6,11 +6,11 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA is the application server's host:port, valueB the name of the service there.
-        public ServiceWrapper(string valueA, string valueB)
+        // server is the application server's host:port, service the name of the service there.
+        public ServiceWrapper(string server, string service)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + server + "/" + service));
             Channel = factory.CreateChannel();
         }
     }
