@@ -261,9 +261,8 @@ namespace TurnoBD
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[]) p_data_in;
                 object[] pDataOUT;
-                int result = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int result = com.ProgramLogin((object[]) p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return result;
             }
@@ -302,10 +301,10 @@ namespace TurnoBD
 
             try
             {
-                object[] pDataOUT1;
+                object[] dataOut;
 
-                int result = com.Generic(param, out pDataOUT1);
-                pDataOUT = pDataOUT1;
+                int result = com.Generic(param, out dataOut);
+                pDataOUT = dataOut;
                 return result;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -379,10 +378,9 @@ namespace TurnoBD
         {
             try
             {
-                object[] arrPrograma = (object[]) pArrPrograma;
-                object[] param;
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out param);
-                pDataOUT = param;
+                object[] dataOut;
+                com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                pDataOUT = dataOut;
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -406,9 +404,7 @@ namespace TurnoBD
         {
             try
             {
-                object[] datain = (object[]) pDataIN;
-                int result = com.GenerarRMT(datain);
-                return result;
+                return com.GenerarRMT((object[]) pDataIN);
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -432,8 +428,7 @@ namespace TurnoBD
         {
             try
             {
-                object[] param = (object[]) pDataIN;
-                com.AsignaEmpresa(param);
+                com.AsignaEmpresa((object[]) pDataIN);
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -457,10 +452,9 @@ namespace TurnoBD
         {
             try
             {
-                object[] param = (object[]) pDataIN;
-                object[] param1;
-                int result = com.EjecutarSQL(param, out param1, out pStError);
-                pDataOUT = param1;
+                object[] dataOut;
+                int result = com.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return result;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -470,10 +464,9 @@ namespace TurnoBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] param2 = (object[]) pDataIN;
-                object[] param3;
-                int result = com.EjecutarSQL(param2, out param3, out pStError);
-                pDataOUT = param3;
+                object[] dataOut;
+                int result = com.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return result;
             }
             catch (TimeoutException xe)
