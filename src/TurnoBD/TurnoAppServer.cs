@@ -63,7 +63,7 @@ namespace TurnoBD
                 Params = "";
 
             object[] pars;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 pars = (object[]) Params;
             else
             {
